@@ -81,12 +81,12 @@ namespace Veldevik.Common
 
         public static Padding AutoScale(Padding value)
         {
-            return new Padding(AutoScale(value.Left), AutoScale(value.Right), AutoScale(value.Top), AutoScale(value.Bottom));
+            return new Padding(AutoScale(value.Left), AutoScale(value.Top), AutoScale(value.Right), AutoScale(value.Bottom));
         }
 
         public static Padding AutoScale(Padding value, float scaleFrom)
         {
-            return new Padding(AutoScale(value.Left, scaleFrom), AutoScale(value.Right, scaleFrom), AutoScale(value.Top, scaleFrom), AutoScale(value.Bottom, scaleFrom));
+            return new Padding(AutoScale(value.Left, scaleFrom), AutoScale(value.Top, scaleFrom), AutoScale(value.Right, scaleFrom), AutoScale(value.Bottom, scaleFrom));
         }
 
         public static ImageList CloneAndAutoScaleImageList(ImageList images)

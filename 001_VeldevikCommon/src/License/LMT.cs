@@ -130,9 +130,9 @@ namespace Veldevik.Common.License
 
 		protected virtual LicenseKind LicenseKind { get { return LicenseKind.None; } }
 
-        public override License GetLicense(LicenseContext context, Type type, object instance, bool allowExceptions)
+        public override System.ComponentModel.License GetLicense(LicenseContext context, Type type, object instance, bool allowExceptions)
         {
-            License license = null;
+            System.ComponentModel.License license = null;
             if (context != null)
             {
                 if (context.UsageMode == LicenseUsageMode.Designtime)

@@ -29,11 +29,11 @@ namespace Veldevik.Common.License
         {
             get
             {
-                // The key holds five fields joined by '|'. isTrial is formatted as "True" or
-                // "False", but isValid as "1" or "0". The product and reason strings must not
-                // contain '|', or the key will not split back into five fields.
+                // The key holds five fields joined by '|', with isTrial and isValid as "1" or "0".
+                // The product and reason strings must not contain '|', or the key will not split
+                // back into five fields.
                 return LicenseEncoder.Encrypt(string.Format("{0}|{1}|{2}|{3}|{4}",
-                    typeGUID, product, isTrial, (isValid) ? "1" : "0", invalidReason));
+                    typeGUID, product, (isTrial) ? "1" : "0", (isValid) ? "1" : "0", invalidReason));
             }
         }
 
