@@ -1,8 +1,7 @@
 namespace CysaTor
 {
     /// <summary>
-    /// A JSDoc tag name and its text. Both properties are private, so nothing outside this class
-    /// can read them.
+    /// A JSDoc tag name and its text.
     /// </summary>
     public class JsDocTagInfo
     {
@@ -12,8 +11,8 @@ namespace CysaTor
             Text = text;
         }
 
-        string Name { get; }
+        public string Name { get; }
 
-        string Text { get; }
+        public string Text { get; }
     }
 }

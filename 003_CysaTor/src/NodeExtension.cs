@@ -1,4 +1,3 @@
-using Veldevik.Syntax;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -7,8 +6,8 @@ namespace CysaTor
     public static class NodeExtension
     {
         /// <summary>
-        /// Searches for and retrieves the topmost node in the
-        /// binary search tree that contains the specified position in its range.
+        /// Searches for and retrieves the deepest node in the
+        /// tree that contains the specified position in its range.
         /// </summary>
         internal static Node FindNode(
             this Node root,
@@ -56,7 +55,7 @@ namespace CysaTor
                 start: pos,
                 end: pos,
                 kind: kind,
-                parent: null);
+                children: null);
             while (result != null)
             {
                 // The deepest matching node wins, because each match on the way down overwrites
@@ -135,12 +134,12 @@ namespace CysaTor
         {
             public int Compare(Node x, Node y)
             {
-                // Returns 0 when y starts at or after x; for the search node Start equals End, so
-                // y.Start <= y.End always holds there.
-                if (y.Start >= x.Start && y.Start <= y.End) return 0;
+                // Returns 0 when x's range holds the position y.Start, -1 when x lies before it and
+                // 1 when x lies after it, so FindLast moves towards the node that holds it.
+                if (y.Start >= x.Start && y.Start <= x.End) return 0;
                 else if (y.Start > x.Start)
-                    return 1;
-                return -1;
+                    return -1;
+                return 1;
             }
         }
     }

@@ -5,7 +5,7 @@ using System.Linq;
 namespace CysaTor
 {
     /// <summary>
-    /// A definition together with every reference to it. Both properties are private.
+    /// A definition together with every reference to it.
     /// </summary>
     public class ReferencedSymbol
     {
@@ -17,8 +17,9 @@ namespace CysaTor
             References = references.ToArray();
         }
 
-        ReferencedSymbolDefinitionInfo Definition { get; }
-        IReadOnlyCollection<ReferenceEntry> References { get; }
+        public ReferencedSymbolDefinitionInfo Definition { get; }
+
+        public IReadOnlyCollection<ReferenceEntry> References { get; }
     }
 
     /// <summary>
@@ -48,7 +49,7 @@ namespace CysaTor
             DisplayParts = displayParts.ToArray();
         }
 
-        IReadOnlyCollection<SymbolDisplayPart> DisplayParts { get; }
+        public IReadOnlyCollection<SymbolDisplayPart> DisplayParts { get; }
     }
 
     /// <summary>

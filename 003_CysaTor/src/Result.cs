@@ -96,4 +96,34 @@ namespace CysaTor
             return func(this);
         }
     }
+
+    /// <summary>
+    /// The outcome of an operation that returns no value: success, or failure with an error
+    /// message. Instances of this type are immutable.
+    /// </summary>
+    public class Result
+    {
+        protected Result(bool success, string error)
+        {
+            IsSuccess = success;
+            ErrorMessage = error;
+        }
+
+        public bool IsSuccess { get; }
+
+        public bool IsFailure => !IsSuccess;
+
+        /// <summary>
+        /// The description of the error, or null on success.
+        /// </summary>
+        public string ErrorMessage { get; }
+
+        public static Result Ok() => new Result(true, null);
+
+        public static Result Fail(string message) => new Result(false, message);
+
+        public static Result<T> Ok<T>(T value) => new Result<T>(value, true, null);
+
+        public static Result<T> Fail<T>(string message) => new Result<T>(default(T), false, message);
+    }
 }
