@@ -196,8 +196,8 @@ namespace Veldevik.Editor.Wpf
                 // Modified lines already saved get their own marker type, so saved and unsaved
                 // edits are drawn apart.
                 var type = x.Saved ?
-                    ScrollBarAnnotationType.ChangeSaved :
-                    ScrollBarAnnotationType.Change;
+                    ScrollBarAnnotationType.SavedChange :
+                    ScrollBarAnnotationType.UnsavedChange;
 
                 return new ScrollBarAnnotation(type, x.Index);
             });

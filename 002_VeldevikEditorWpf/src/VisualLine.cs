@@ -324,8 +324,8 @@ namespace Veldevik.Editor.Wpf
             // A hyperlink style takes precedence. Brace-match font styling applies only when the
             // text is not also a reference or search result and braces are not drawn as round
             // rectangles.
-            if ((textStyle & TextStyle.Hyperlink) != 0) return fontStyle | editor.HyperText.UrlStyle;
-            else if ((textStyle & TextStyle.BracesMatch) != 0 && (textStyle & TextStyle.Reference) != TextStyle.Reference &&
+            if ((textStyle & TextStyle.HyperText) != 0) return fontStyle | editor.HyperText.UrlStyle;
+            else if ((textStyle & TextStyle.BraceMatch) != 0 && (textStyle & TextStyle.Reference) != TextStyle.Reference &&
                 (textStyle & TextStyle.SearchResult) != TextStyle.SearchResult && !braces.UseRoundRect)
                 return fontStyle | braces.FontStyle;
             else return fontStyle;
@@ -439,7 +439,7 @@ namespace Veldevik.Editor.Wpf
 
         private SD.Color GetBackColor(SD.Color color, TextStyle state)
         {
-            if ((state & TextStyle.BracesMatch) != 0 && !editor.Braces.UseRoundRect)
+            if ((state & TextStyle.BraceMatch) != 0 && !editor.Braces.UseRoundRect)
             {
                 SD.Color bracesBack = editor.Braces.BackColor;
                 if (bracesBack != SD.Color.Empty) return bracesBack;
@@ -449,7 +449,7 @@ namespace Veldevik.Editor.Wpf
 
         private void GetBackColor(SD.Color color, TextStyle state, ref SD.Color? backColor)
         {
-            if ((state & TextStyle.BracesMatch) != 0 && !editor.Braces.UseRoundRect)
+            if ((state & TextStyle.BraceMatch) != 0 && !editor.Braces.UseRoundRect)
             {
                 SD.Color bracesBack = editor.Braces.BackColor;
                 if (bracesBack != SD.Color.Empty) backColor = bracesBack;
