@@ -205,6 +205,17 @@ namespace Veldevik.Editor.Wpf
             UpdateView();
         }
 
+        protected override void OnPropertyChanged(DependencyPropertyChangedEventArgs e)
+        {
+            base.OnPropertyChanged(e);
+            // The measured character widths belong to the old font.
+            if (e.Property == FontFamilyProperty && SyntaxPaint != null)
+            {
+                ((SyntaxPaint)SyntaxPaint).OnFontFamilyChanged();
+                UpdateView();
+            }
+        }
+
         void UpdateView()
         {
             Scrolling.VScrollBar.Maximum = Math.Max(0, Lines.Count - 1);
