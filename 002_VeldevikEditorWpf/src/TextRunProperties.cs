@@ -83,35 +83,16 @@ namespace Veldevik.Editor.Wpf
     /// <summary>
     /// Text run properties of the editor as a whole: its typeface, size, foreground and culture.
     /// </summary>
-    public class GlobalTextRunProperties : TextRunProperties
+    public class GlobalTextRunProperties : GenericTextRunProperties
     {
-        readonly Typeface typeface;
-        readonly double fontSize;
-        readonly Brush foregroundBrush;
         readonly CultureInfo cultureInfo;
 
         public GlobalTextRunProperties(Typeface typeface, double fontSize, Brush foregroundBrush, CultureInfo cultureInfo)
+            : base(new FontRenderingProperties { Typeface = typeface, FontSize = fontSize, TextColor = foregroundBrush })
         {
-            this.typeface = typeface;
-            this.fontSize = fontSize;
-            this.foregroundBrush = foregroundBrush;
             this.cultureInfo = cultureInfo;
         }
 
-        public override Typeface Typeface => typeface;
-
-        public override double FontRenderingEmSize => fontSize;
-
-        public override double FontHintingEmSize => fontSize;
-
-        public override TextDecorationCollection TextDecorations => null;
-
-        public override Brush ForegroundBrush => foregroundBrush;
-
-        public override Brush BackgroundBrush => null;
-
         public override CultureInfo CultureInfo => cultureInfo;
-
-        public override TextEffectCollection TextEffects => null;
     }
 }
