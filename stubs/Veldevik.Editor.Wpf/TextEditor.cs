@@ -73,7 +73,7 @@ namespace Veldevik.Editor.Wpf
 
             Source = new EditTextSource();
             scrollBarAnnotations.Initialize(this);
-            SizeChanged += (o, e) => UpdateView();
+            SizeChanged += (o, e) => UpdateViewAndAnnotations();
         }
 
         public event EventHandler<PropertyChangedEventArgs<ITextSource>> SourceChanged;
@@ -90,7 +90,7 @@ namespace Veldevik.Editor.Wpf
                 source = value;
                 source?.AddNotifier(this);
                 SourceChanged?.Invoke(this, new PropertyChangedEventArgs<ITextSource>(oldSource, value));
-                UpdateView();
+                UpdateViewAndAnnotations();
             }
         }
 
@@ -198,7 +198,8 @@ namespace Veldevik.Editor.Wpf
         }
 
         /// <summary>
-        /// Any change of the source redraws the text and the annotations.
+        /// Any change of the source redraws the text; the annotations redraw through their own
+        /// notifier.
         /// </summary>
         void INotifier.Notification(object sender, EventArgs e)
         {
@@ -212,7 +213,7 @@ namespace Veldevik.Editor.Wpf
             if (e.Property == FontFamilyProperty && SyntaxPaint != null)
             {
                 ((SyntaxPaint)SyntaxPaint).OnFontFamilyChanged();
-                UpdateView();
+                UpdateViewAndAnnotations();
             }
         }
 
@@ -221,6 +222,14 @@ namespace Veldevik.Editor.Wpf
             Scrolling.VScrollBar.Maximum = Math.Max(0, Lines.Count - 1);
             Scrolling.VScrollBar.ViewportSize = LinesInHeight;
             ContentArea.TextView.Rebuild();
+        }
+
+        /// <summary>
+        /// Also redraws the annotations, whose line slots follow the view's size and line height.
+        /// </summary>
+        void UpdateViewAndAnnotations()
+        {
+            UpdateView();
             scrollBarAnnotations.Invalidate();
         }
     }
