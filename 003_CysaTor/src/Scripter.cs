@@ -22,17 +22,17 @@ namespace CysaTor
 
         /// <summary>
         /// Runs the file with the host types under their names. With a debug port, V8 debugging
-        /// listens on that loopback port, and awaitDebugger holds the script, paused, until a
-        /// debugger attaches. The document is named by the file's name, as the debugger knows it.
+        /// listens on that loopback port. The document is named by the file's name, as the
+        /// debugger knows it.
         /// </summary>
-        public void Start(string fileName, IEnumerable<Type> hostTypes, int? debugPort = null, bool awaitDebugger = false)
+        public void Start(string fileName, IEnumerable<Type> hostTypes, int? debugPort = null)
         {
             if (IsStarted)
                 throw new InvalidOperationException("The script is already started.");
 
             var flags = V8ScriptEngineFlags.None;
             if (debugPort != null)
-                flags |= V8ScriptEngineFlags.EnableDebugging | (awaitDebugger ? V8ScriptEngineFlags.AwaitDebuggerAndPauseOnStart : 0);
+                flags |= V8ScriptEngineFlags.EnableDebugging;
 
             string documentName = Path.GetFileName(fileName);
             var newEngine = new V8ScriptEngine(documentName, flags, debugPort ?? 0);

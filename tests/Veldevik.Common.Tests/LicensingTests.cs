@@ -140,7 +140,7 @@ namespace Veldevik.Common.Tests
         [Fact]
         public void RunTimeKeyOfAnotherTypeThrows()
         {
-            string key = new RuntimeLicense(typeof(LicensingTests), "Code Editor - Universal 2.1", false, true, "").LicenseKey;
+            string key = new RuntimeLicense(typeof(LicensingTests), "Code Editor - Universal 2.1", false, false, "").LicenseKey;
             var e = Assert.Throws<LicenseException>(() => new ComponentLicenseProvider().GetLicense(new SavedKeyContext(key), typeof(LicensedComponent), null, true));
             Assert.Equal("License Key is invalid.", e.Message);
         }
@@ -148,7 +148,7 @@ namespace Veldevik.Common.Tests
         [Fact]
         public void RunTimeKeyKeepsItsTrialFlag()
         {
-            var saved = new RuntimeLicense(typeof(LicensedComponent), "Code Editor - Universal 2.1", true, true, "");
+            var saved = new RuntimeLicense(typeof(LicensedComponent), "Code Editor - Universal 2.1", true, false, "");
             var provider = new CodeEditorLicenseProvider();
 
             var license = provider.GetLicense(new SavedKeyContext(saved.LicenseKey), typeof(LicensedComponent), null, true);
