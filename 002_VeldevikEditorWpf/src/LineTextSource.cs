@@ -38,9 +38,9 @@ namespace Veldevik.Editor.Wpf {
 
 			TextFragmentData fragment = null;
 			foreach (var item in TextFragments) {
-				// The first fragment in array order whose start is at or after the index is used,
-				// so the order of TextFragments decides the run.
-				if (item.TextStartIndex >= textSourceCharacterIndex) {
+				// The first fragment in array order that holds the index is used, e.g. index 5 in
+				// the fragment starting at 4 with length 6.
+				if (item.TextStartIndex <= textSourceCharacterIndex && textSourceCharacterIndex < item.TextStartIndex + item.TextLength) {
 					fragment = item;
 					break;
 				}
@@ -57,10 +57,14 @@ namespace Veldevik.Editor.Wpf {
 					properties.TextDecorations.Add(System.Windows.TextDecorations.Strikethrough);
 				properties.BackgroundBrush = fragment.Background;
 				var gp = new GenericTextRunProperties(properties);
-				// Replacement text is drawn instead of the line's characters, and the run's length
-				// is the replacement's length.
+				// Replacement text is drawn instead of the line's characters, from the index's
+				// offset in the fragment. The fragment's characters past a shorter replacement are
+				// hidden.
 				if (fragment.OverrideText != null) {
-					return new TextCharacters(fragment.OverrideText, 0, fragment.OverrideText.Length, gp);
+					int offset = textSourceCharacterIndex - fragment.TextStartIndex;
+					if (offset >= fragment.OverrideText.Length)
+						return new TextHidden(fragment.TextLength - offset);
+					return new TextCharacters(fragment.OverrideText, offset, fragment.OverrideText.Length - offset, gp);
 				} else {
 					// Run length counts from the requested index to the fragment's end, e.g. start
 					// 4, length 6, index 4 gives 6 characters.
@@ -75,23 +79,20 @@ namespace Veldevik.Editor.Wpf {
 
 			for (int i = 0; i < TextFragments.Length; i++) {
 				var item = TextFragments[i];
-				if (item.TextStartIndex >= textSourceCharacterIndexLimit) {
-					// Takes the fragment before the first one that starts at or past the limit, or
-					// that first one when it leads the array.
-					if (i > 0)
-						fragment = TextFragments[i - 1];
-					else
-						fragment = item;
-					break;
-				}
+				// Takes the last fragment that starts before the limit.
+				if (item.TextStartIndex < textSourceCharacterIndexLimit)
+					fragment = item;
 			}
-			// No fragment reaches the limit, so an empty span is reported.
+			// No fragment starts before the limit, so an empty span is reported.
 			if (fragment == null)
 				return new TextSpan<CultureSpecificCharacterBufferRange>(0, null);
 
-			var buf = new CharacterBufferRange(Line, fragment.TextStartIndex, fragment.TextLength);
+			// The span runs from the fragment's start to the limit, or to the fragment's end when
+			// the limit lies past it.
+			int length = Math.Min(textSourceCharacterIndexLimit, fragment.TextStartIndex + fragment.TextLength) - fragment.TextStartIndex;
+			var buf = new CharacterBufferRange(Line, fragment.TextStartIndex, length);
 
-			return new TextSpan<CultureSpecificCharacterBufferRange>(textSourceCharacterIndexLimit, new CultureSpecificCharacterBufferRange(CultureInfo.CurrentUICulture, buf));
+			return new TextSpan<CultureSpecificCharacterBufferRange>(length, new CultureSpecificCharacterBufferRange(CultureInfo.CurrentUICulture, buf));
 		}
 		public override int GetTextEffectCharacterIndexFromTextSourceCharacterIndex(int textSourceCharacterIndex) {
 			throw new Exception("The method or operation is not implemented.");

@@ -26,7 +26,7 @@ namespace Veldevik.Editor.Wpf
 
 			// Otherwise, try to obtain the native handle for this control
 			HwndSource source = (HwndSource)PresentationSource.FromVisual(control);
-			if (source.Handle != IntPtr.Zero)
+			if (source != null && source.Handle != IntPtr.Zero)
 				return new InteropOwnerWindow(source.Handle);
 
 			// Null means the visual has neither a window nor a native handle.

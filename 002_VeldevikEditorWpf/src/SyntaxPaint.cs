@@ -149,7 +149,7 @@ namespace Veldevik.Editor.Wpf
 
                     // Each glyph is formatted as a one-character line with a 32000 limit so it
                     // never wraps. Trailing whitespace is included so a space has a nonzero width.
-                    var formatter = TextFormatter.Create(TextOptions.GetTextFormattingMode(editor));
+                    using var formatter = TextFormatter.Create(TextOptions.GetTextFormattingMode(editor));
                     LineTextSource p = new LineTextSource(
                         new string(ch, 1), new TextFragmentData[]
                     {
@@ -228,7 +228,7 @@ namespace Veldevik.Editor.Wpf
                     fontRenderingProperties.FontSize = editor.FontSize;
                     fontRenderingProperties.Typeface = editor.ContentArea.TextView.CreateTypeface(editor);
 
-                    var formatter = TextFormatter.Create(TextOptions.GetTextFormattingMode(editor));
+                    using var formatter = TextFormatter.Create(TextOptions.GetTextFormattingMode(editor));
                     LineTextSource p = new LineTextSource(
                         new string(ch, 1), new TextFragmentData[]
                     {
@@ -374,7 +374,7 @@ namespace Veldevik.Editor.Wpf
                 }
                 else
                 {
-                    res = StringWidth(line, pos, -1, width, out chars, exact);
+                    res = StringWidth(line, pos, linelength, width, out chars, exact);
                 }
             }
             else

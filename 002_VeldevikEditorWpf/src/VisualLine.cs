@@ -339,7 +339,7 @@ namespace Veldevik.Editor.Wpf
             TextStyle styleState = TextStyle.Default;
             TextStyle lineStyleState = TextStyle.Default;
             GetLexStyle(style, ref styleState);
-            GetLexStyle(style, ref lineStyleState);
+            GetLexStyle(oldStyle, ref lineStyleState);
             return !((styleState & TextStyle.OutlineSectionStart) == 0 &&
                 (styleState & TextStyle.CodeSnippet) == 0 &&
                 (lineStyleState & TextStyle.OutlineSectionStart) == 0) ||
@@ -404,7 +404,7 @@ namespace Veldevik.Editor.Wpf
                 case SyntaxErrorType.Error:
                     return editor.ErrorUnderlinePen;
                 case SyntaxErrorType.Warning:
-                    color = editor.Spelling.SpellColor;
+                    color = SyntaxConsts.DefaultSyntaxWarningForeColor;
                     break;
                 case SyntaxErrorType.Info:
                     color = SyntaxConsts.DefaultInfoForeColor;
@@ -561,7 +561,7 @@ namespace Veldevik.Editor.Wpf
             if (needHighlightLine && lineSeparator.HighlightBackColor != SD.Color.Empty)
                 backColor = lineSeparator.HighlightBackColor;
 
-            bool needsOutlineHighlight = editor.ActiveOutlineRange != null && args.LineIndex >= editor.ActiveOutlineRange.StartPoint.Y &&
+            bool needsOutlineHighlight = editor.ActiveOutlineRange != null && editor.ActiveOutlineRange.Visible && args.LineIndex >= editor.ActiveOutlineRange.StartPoint.Y &&
                 args.LineIndex <= editor.ActiveOutlineRange.EndPoint.Y;
             if (needsOutlineHighlight)
                 backColor = EditConsts.DefaultHighlightOutlineAreaColor;
@@ -623,7 +623,9 @@ namespace Veldevik.Editor.Wpf
 
             if ((textStyle & TextStyle.SyntaxError) != 0)
             {
-                errorUnderlineBounds.Add(new Rect(position.X, editor.LineHeight, textWidth, 0), GetWavePen(textStyle & ~TextStyle.SyntaxError));
+                // A syntax error keeps its kind for the pen, and replaces the spelling underline of
+                // a word that is also misspelled.
+                errorUnderlineBounds[new Rect(position.X, editor.LineHeight, textWidth, 0)] = GetWavePen(textStyle);
             }
 
             if ((lineSeparatorBounds is null) && editor.ContentDividersVisible && editor.Lexer != null && editor.Lexer is ISyntaxParser &&
@@ -845,7 +847,7 @@ namespace Veldevik.Editor.Wpf
             }
 
             LineTextSource textSource = this.TextSource;
-            TextFormatter formatter = TextFormatter.Create(SWM.TextOptions.GetTextFormattingMode(editor));
+            using TextFormatter formatter = TextFormatter.Create(SWM.TextOptions.GetTextFormattingMode(editor));
             int cp = 0;
             double x = 0;
             // A text line may format into several TextLine parts, so the loop advances by the

@@ -38,7 +38,8 @@ namespace Veldevik.Editor.Wpf
         }
 
         /// <summary>
-        /// The line's text and the colouring of each character: spaces, tabs and syntax errors.
+        /// The line's text and the colouring of each character: spaces, tabs, and syntax errors with
+        /// their kind.
         /// </summary>
         public void GetStringAndColorData(int index, ref string text, ref StringItemInfo[] colorData)
         {
@@ -55,8 +56,10 @@ namespace Veldevik.Editor.Wpf
             {
                 if (error.Position.Y != index || error.ErrorType == SyntaxErrorType.Hint)
                     continue;
+                TextStyle kind = error.ErrorType == SyntaxErrorType.Error ? TextStyle.ErrorUnderline :
+                    error.ErrorType == SyntaxErrorType.Warning ? TextStyle.WarningUnderline : TextStyle.InfoUnderline;
                 for (int i = error.Position.X; i < Math.Min(text.Length, error.Position.X + error.Length); i++)
-                    colorData[i].TextStyle |= TextStyle.SyntaxError;
+                    colorData[i].TextStyle |= TextStyle.SyntaxError | kind;
             }
         }
     }
