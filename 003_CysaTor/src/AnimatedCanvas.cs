@@ -31,9 +31,10 @@ namespace CysaTor
         /// Start, Stop and IsStarted need Site to be set first, because updateTimer is created only
         /// then.
         /// </summary>
-        public void Start() => updateTimer.Start();
+        public void Start() { updateTimer.Start(); timeSinceLastUpdateStopwatch.Start(); }
 
-        public void Stop() => updateTimer.Stop();
+        // The stopwatch stops with the timer, so the time stopped is not reported as elapsed.
+        public void Stop() { updateTimer.Stop(); timeSinceLastUpdateStopwatch.Stop(); }
 
         public bool IsStarted => updateTimer.IsEnabled;
 
@@ -59,8 +60,8 @@ namespace CysaTor
 
         private void OnUpdate(object sender, EventArgs e)
         {
-            // The first tick reports zero or the time since construction, because the stopwatch is
-            // only restarted after each tick.
+            // The first tick reports the time since Start, because the stopwatch runs only while
+            // the canvas is started and is restarted after each tick.
             var timeSinceLastUpdate = timeSinceLastUpdateStopwatch.Elapsed;
             site.OnUpdate(timeSinceLastUpdate);
             timeSinceLastUpdateStopwatch.Restart();

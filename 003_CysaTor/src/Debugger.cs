@@ -111,9 +111,9 @@ namespace CysaTor
 
             IsAttached = true;
 
-            // In pause-on-start mode breakpoints are set from OnPaused instead, after the first
-            // stop, when the script has been parsed and scriptId is known.
-            if (!pauseOnStartMode)
+            // When the first pause is swallowed, breakpoints are set from OnPaused instead, after
+            // the first stop, when the script has been parsed and scriptId is known.
+            if (!pauseOnStartMode || pauseOnStart)
             {
                 await SetBreakpointsOnAttach();
             }
@@ -257,6 +257,10 @@ namespace CysaTor
                 if (!pauseOnStartMode)
                     throw new Exception();
                 autoResumeAfterFirstStop = false;
+                // The first pause can arrive while Attach still waits for scriptParsed events;
+                // the debugger is attached from here, so the queued breakpoints are set, not
+                // queued again.
+                IsAttached = true;
                 await SetBreakpointsOnAttach();
                 await session.Debugger.Resume();
                 return;

@@ -31,6 +31,8 @@ namespace CysaTor
                         ? result.Children.ElementAt(i)
                         : null;
                 }
+                // A node built without children ends the walk.
+                else result = null;
             }
 
             // This is the deepest node reached, which is root itself when no child matches.
@@ -74,6 +76,8 @@ namespace CysaTor
                         ? result.Children.ElementAt(i)
                         : null;
                 }
+                // A node built without children ends the walk.
+                else result = null;
             }
 
             return last;

@@ -13,7 +13,7 @@ namespace CysaTor
     /// "parser" object, so members are resolved at run time and a misspelt JS name fails only when
     /// called.
     /// </summary>
-    public class Parser
+    public class Parser : IDisposable
     {
         private readonly dynamic parser;
         private readonly Microsoft.ClearScript.V8.V8ScriptEngine engine;
@@ -27,6 +27,11 @@ namespace CysaTor
             // ParserSite is handed to the script so it can check, read and list files on disk
             // through .NET.
             parser = engine.Script.veldevikTsParser.createParser(new ParserSite());
+        }
+
+        public void Dispose()
+        {
+            engine.Dispose();
         }
 
         public void ReplaceDocument(string fileName, string text)

@@ -130,9 +130,9 @@ namespace CysaTor
                 }
             }
 
-            // Parentheses are added only when at least one argument part was collected, so
-            // variables get no "()".
-            if(!string.IsNullOrEmpty(suffix))
+            // Parentheses are added when at least one argument part was collected, or for a
+            // function, so variables get no "()".
+            if(!string.IsNullOrEmpty(suffix) || Kind.Value == "function")
                 prefix = string.Format("{0}({1})", prefix, suffix);
 
             prefixParts = GetSuffixParts();

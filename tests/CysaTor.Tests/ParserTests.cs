@@ -4,9 +4,11 @@ using Xunit;
 
 namespace CysaTor.Tests
 {
-    public class ParserFixture
+    public class ParserFixture : System.IDisposable
     {
         public readonly Parser Parser = new Parser();
+
+        public void Dispose() => Parser.Dispose();
     }
 
     // Point is (character, line), both zero-based.
@@ -51,6 +53,11 @@ namespace CysaTor.Tests
             var function = root.FindNode(inBody, SyntaxKind.FunctionDeclaration);
             Assert.StartsWith("function second", function.Text);
             Assert.Equal("x", root.FindNode(inBody).Text);
+
+            var leaf = new Node("a", 0, 1, SyntaxKind.Identifier, null);
+            var tree = new Node("a;", 0, 2, SyntaxKind.SourceFile, new[] { leaf });
+            Assert.Same(leaf, tree.FindNode(0));
+            Assert.Same(leaf, tree.FindNode(0, SyntaxKind.Identifier));
         }
 
         [Fact]
