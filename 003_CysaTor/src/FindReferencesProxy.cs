@@ -23,9 +23,8 @@ namespace CysaTor
         /// <param name="position">Caret position for member in source editor.</param>
         public static IEnumerable<ReferenceEntry> GetReferencesAtPosition(dynamic parser, string fileName, System.Drawing.Point position)
         {
-            // The source file is looked up once and passed to every entry, so all text spans are
-            // converted against the file where the search starts, even for entries whose fileName
-            // names another file.
+            // The source file is looked up once and passed to every entry. GetTextSpan keeps the
+            // language service's offsets, so each span counts in the file that its entry names.
             dynamic sourceFile = parser.getSourceFile(fileName);
             // Point.Y is passed as the line and Point.X as the column, so callers must fill the
             // point as (column, line).
