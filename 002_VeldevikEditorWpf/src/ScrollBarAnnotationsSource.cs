@@ -115,12 +115,12 @@ namespace Veldevik.Editor.Wpf
         /// </summary>
         protected virtual bool ShouldHandleNotification(object? sender, EventArgs? e)
         {
-            if (!(sender is ITextSource edit))
+            if (!(sender is ITextSource source))
                 return false; // ignore.
 
             // Drops notifications from a source the editor has switched away from, so only the
             // current source drives redraws.
-            if (this.edit != null && edit != this.edit.Source)
+            if (this.edit != null && source != this.edit.Source)
                 return false; // ignore.
 
             // Caret moves arrive with PositionChangedEventArgs and are skipped here;

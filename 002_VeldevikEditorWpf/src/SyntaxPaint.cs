@@ -277,8 +277,7 @@ namespace Veldevik.Editor.Wpf
             double width = 0;
             for (int i = pos; i < pos + len; i++)
             {
-                double charWidth = CharWidth(text[i], 1);
-                width += charWidth;
+                width += CharWidth(text[i], 1);
             }
 
             return width;
@@ -559,20 +558,17 @@ namespace Veldevik.Editor.Wpf
             string commonCharacters = "ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz1234567890+-.,?:;\"\'!@#$%^&*()_=/\\|~";
             for (int i = 0; i < commonCharacters.Length; i++)
             {
-                char ch = commonCharacters[i];
-                CharWidth(ch, 1);
+                CharWidth(commonCharacters[i], 1);
             }
         }
 
         private TextRunProperties CreateGlobalTextRunProperties()
         {
-            GlobalTextRunProperties p = new GlobalTextRunProperties(
+            return new GlobalTextRunProperties(
                 editor.ContentArea.TextView.CreateTypeface(editor),
                 editor.FontSize,
                 (System.Windows.Media.Brush)editor.GetValue(System.Windows.Controls.Control.ForegroundProperty),
                 CultureInfo.CurrentCulture);
-
-            return p;
         }
 
         private double MeasureTextFragment(string line, StringItemInfo style, int startChar, int endChar, double width, out int chars, bool measureChars, bool exact)
@@ -592,9 +588,9 @@ namespace Veldevik.Editor.Wpf
         /// </summary>
         private System.Drawing.Color ChangeColorBrightness(System.Drawing.Color color, float correctionFactor)
         {
-            float red = (float)color.R;
-            float green = (float)color.G;
-            float blue = (float)color.B;
+            float red = color.R;
+            float green = color.G;
+            float blue = color.B;
 
             if (correctionFactor < 0)
             {

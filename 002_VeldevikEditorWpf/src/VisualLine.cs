@@ -66,7 +66,7 @@ namespace Veldevik.Editor.Wpf
             selForeColor = SD.Color.FromArgb(editor.SelectionForeColor.R, editor.SelectionForeColor.G, editor.SelectionForeColor.B);
             List<TextFragmentData> fragments = new List<TextFragmentData>();
             // Always equals line.Length here, because null lines were already rejected above.
-            int lineLenght = line != null ? line.Length : 0;
+            int lineLength = line != null ? line.Length : 0;
             int fromSelCol = 0;
             int toSelCol = 0;
             bool selectionLine = !editor.Selection.IsEmpty && editor.Selection.GetSelectionForLine(index,
@@ -143,7 +143,7 @@ namespace Veldevik.Editor.Wpf
                 // state or the syntax style changes, or when the line style changes. For example,
                 // "int x" with a keyword style on "int" gives the fragments "int" and " x", and a
                 // selection over columns 1 to 2 splits that further.
-                for (int i = 1; i < lineLenght; i++)
+                for (int i = 1; i < lineLength; i++)
                 {
                     transparentStyle = colorData[i];
                     // in selection/not in selection
@@ -178,7 +178,7 @@ namespace Veldevik.Editor.Wpf
                 }
                 // This flushes the final run, which the loop never closes because it only splits
                 // when a change is seen.
-                if (colorStyleStart < lineLenght)
+                if (colorStyleStart < lineLength)
                 {
                     double fragmentStart = pt.X;
                     TextFragmentRenderingArgs args = new TextFragmentRenderingArgs
@@ -189,17 +189,17 @@ namespace Veldevik.Editor.Wpf
                         InSelection = inSel,
                         LineIndex = this.realLine,
                         StartCharIndex = colorStyleStart,
-                        EndCharIndex = lineLenght - 1,
+                        EndCharIndex = lineLength - 1,
                         IsSpecialSymbol = false
                     };
                     pt.X += AddTextFragment(fragments, pt, args);
                     if (inSel)
                     {
                         // GetSelection
-                        editor.Selection.GetSelectionForLine(index + 1, out int from1, out int to1);
+                        editor.Selection.GetSelectionForLine(index + 1, out _, out int to);
                         // afterLineEnd lets SelectBeyondEol stretch the selection to the right
                         // edge of the view.
-                        UpdateSelectionBounds(fragmentStart, pt.X + (to1 > 0 &&
+                        UpdateSelectionBounds(fragmentStart, pt.X + (to > 0 &&
                             editor.Selection.SelectionType != SelectionType.Block ? editor.WideSpaceWidth : 0), true);
                     }
                 }
@@ -247,25 +247,25 @@ namespace Veldevik.Editor.Wpf
                 {
                     // The marker is appended to the local line only, so the field text and the
                     // color data still match the real characters. The marker fragment sits at
-                    // index lineLenght, one position past the real text.
+                    // index lineLength, one position past the real text.
                     line += attString;
-                    var t = new StringItemInfo
+                    var markerStyle = new StringItemInfo
                     {
                         TextStyle = TextStyle.Space,
                         Data = 7
                     };
-                    TextFragmentRenderingArgs args2 = new TextFragmentRenderingArgs
+                    TextFragmentRenderingArgs markerArgs = new TextFragmentRenderingArgs
                     {
                         Line = line,
-                        Style = t,
+                        Style = markerStyle,
                         LineStyle = oldLineStyle,
                         InSelection = inSel,
                         LineIndex = this.realLine,
-                        StartCharIndex = lineLenght,
-                        EndCharIndex = lineLenght,
+                        StartCharIndex = lineLength,
+                        EndCharIndex = lineLength,
                         IsSpecialSymbol = true
                     };
-                    pt.X += AddTextFragment(fragments, pt, args2, attString);
+                    pt.X += AddTextFragment(fragments, pt, markerArgs, attString);
                 }
             }
 
@@ -281,7 +281,7 @@ namespace Veldevik.Editor.Wpf
                     double selleft = editor.SyntaxPaint.MeasureLine(line, colorData, 0, fromSelCol);
                     UpdateSelectionBounds(selleft, selleft + 1);
                 }
-                else if (toSelCol > lineLenght)
+                else if (toSelCol > lineLength)
                 {
                     double selleft = editor.SyntaxPaint.MeasureLine(line, colorData, 0, fromSelCol);
                     double selright = editor.SyntaxPaint.MeasureLine(line, colorData, 0, toSelCol);
@@ -352,9 +352,9 @@ namespace Veldevik.Editor.Wpf
             // WarningPen. The shared pen's brush visual must be a Path for the color to apply;
             // otherwise the clone keeps its original color.
             var result = editor.WarningPen.Clone();
-            if (result.Brush is VisualBrush && ((VisualBrush)result.Brush).Visual is Path)
+            if (result.Brush is VisualBrush brush && brush.Visual is Path path)
             {
-                ((Path)((VisualBrush)result.Brush).Visual).Stroke = new SolidColorBrush(
+                path.Stroke = new SolidColorBrush(
                     System.Windows.Media.Color.FromRgb(color.R, color.G, color.B));
             }
             return result;
@@ -433,7 +433,7 @@ namespace Veldevik.Editor.Wpf
         {
             // With UseColors the syntax color is kept inside the selection; otherwise the fixed
             // selection text color is used.
-            if ((int)SelectionOptions.UseColors == ((int)editor.Selection.Options & (int)SelectionOptions.UseColors)) return color;
+            if (SelectionOptions.UseColors == (editor.Selection.Options & SelectionOptions.UseColors)) return color;
             return selForeColor;
         }
 
@@ -594,8 +594,8 @@ namespace Veldevik.Editor.Wpf
                 // bounds, because each one overwrites the single field. Snippets are collected in
                 // a list, so all of them are kept.
                 outlineSectionBounds = new Rect(position.X + 1, 0f, textWidth, editor.LineHeight);
-                SWM.Color messColor = editor.OutlineSectionTextColor;
-                color = SD.Color.FromArgb(messColor.A, messColor.R, messColor.G, messColor.B);
+                SWM.Color outlineTextColor = editor.OutlineSectionTextColor;
+                color = SD.Color.FromArgb(outlineTextColor.A, outlineTextColor.R, outlineTextColor.G, outlineTextColor.B);
             }
 
             if ((textStyle & TextStyle.Reference) != 0)
@@ -628,8 +628,8 @@ namespace Veldevik.Editor.Wpf
                 errorUnderlineBounds[new Rect(position.X, editor.LineHeight, textWidth, 0)] = GetWavePen(textStyle);
             }
 
-            if ((lineSeparatorBounds is null) && editor.ContentDividersVisible && editor.Lexer != null && editor.Lexer is ISyntaxParser &&
-                ((ISyntaxParser)editor.Lexer).IsContentDivider(args.LineIndex))
+            if ((lineSeparatorBounds is null) && editor.ContentDividersVisible && editor.Lexer is ISyntaxParser parser &&
+                parser.IsContentDivider(args.LineIndex))
             {
                 lineSeparatorBounds = new Rect(0, editor.LineHeight, 32000, 0);
             }
@@ -665,12 +665,12 @@ namespace Veldevik.Editor.Wpf
                 if ((fontStyle & System.Drawing.FontStyle.Bold) != 0)
                     fontWeight = FontWeights.Bold;
                 else fontWeight = editor.FontWeight;
-                FontStyle fontStyle2;
+                FontStyle typefaceStyle;
                 if ((fontStyle & System.Drawing.FontStyle.Italic) != 0)
-                    fontStyle2 = FontStyles.Italic;
-                else fontStyle2 = editor.FontStyle;
+                    typefaceStyle = FontStyles.Italic;
+                else typefaceStyle = editor.FontStyle;
 
-                typeFace = new Typeface(editor.FontFamily, fontStyle2, fontWeight,
+                typeFace = new Typeface(editor.FontFamily, typefaceStyle, fontWeight,
                     editor.FontStretch);
             }
             TextFragmentData dataArgs = new TextFragmentData(startCharIndex, length,
@@ -694,7 +694,7 @@ namespace Veldevik.Editor.Wpf
             // Only the first call sets the left edge. Later calls only move the right edge, so
             // fragments must be passed from left to right. The int.MaxValue end makes the
             // selection reach the right edge of the view.
-            double adjustedEnd = (afterLineEnd && (int)SelectionOptions.SelectBeyondEol == ((int)editor.Selection.Options & (int)SelectionOptions.SelectBeyondEol) &&
+            double adjustedEnd = (afterLineEnd && SelectionOptions.SelectBeyondEol == (editor.Selection.Options & SelectionOptions.SelectBeyondEol) &&
                 editor.Selection.SelectionType != SelectionType.Block) ? int.MaxValue : end;
             if (selectionBounds is null)
                 selectionBounds = new Rect(start, GetSelectionBoundsTop(), adjustedEnd - start, GetSelectionBoundsHeight());
@@ -773,7 +773,7 @@ namespace Veldevik.Editor.Wpf
             double left = 0;
             if (pos == int.MaxValue)
             {
-                if ((int)SelectionOptions.SelectBeyondEol == ((int)editor.Selection.Options & (int)SelectionOptions.SelectBeyondEol) &&
+                if (SelectionOptions.SelectBeyondEol == (editor.Selection.Options & SelectionOptions.SelectBeyondEol) &&
                     editor.Selection.SelectionType != SelectionType.Block) return int.MaxValue;
                 else left = editor.SyntaxPaint.MeasureLine(index, 0, lineLength);
             }
@@ -792,7 +792,7 @@ namespace Veldevik.Editor.Wpf
                         editor.Selection.GetSelectionForLine(index + 1, out _, out int to);
                         left += to > 0 && editor.Selection.SelectionType != SelectionType.Block ?
                             editor.WideSpaceWidth : 0;
-                        left = (int)SelectionOptions.SelectBeyondEol == ((int)editor.Selection.Options & (int)SelectionOptions.SelectBeyondEol)
+                        left = SelectionOptions.SelectBeyondEol == (editor.Selection.Options & SelectionOptions.SelectBeyondEol)
                             && editor.Selection.SelectionType != SelectionType.Block ? int.MaxValue : left;
                     }
                 }
@@ -846,7 +846,6 @@ namespace Veldevik.Editor.Wpf
                 dc.DrawLine(pair.Value, pair.Key.Location, pair.Key.TopRight);
             }
 
-            LineTextSource textSource = this.TextSource;
             using TextFormatter formatter = TextFormatter.Create(SWM.TextOptions.GetTextFormattingMode(editor));
             int cp = 0;
             double x = 0;
