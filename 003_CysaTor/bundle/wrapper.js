@@ -159,7 +159,7 @@ var veldevikTsParser = (function () {
             getFormattingEditsForDocument: function (fileName) {
                 return service.getFormattingEditsForDocument(fileName, toFormatSettings());
             },
-            getFormattingEditsForDocumentWitOptions: function (fileName, options) {
+            getFormattingEditsForDocumentWithOptions: function (fileName, options) {
                 return service.getFormattingEditsForDocument(fileName, toFormatSettings(options));
             },
             getDefaultFormatCodeOptions: function () {

@@ -62,10 +62,8 @@ namespace CysaTor
         public ExecutionPosition(string file, int line)
         {
             File = file;
-            int lineNumber;
             // A position covers one whole line: start, end and Line are all the given line.
-            StartLine = lineNumber = EndLine = line;
-            Line = lineNumber;
+            Line = StartLine = EndLine = line;
             StartColumn = 0;
             // Columns 0 to 1000 cover the whole line, assuming lines are shorter than that.
             EndColumn = 1000;

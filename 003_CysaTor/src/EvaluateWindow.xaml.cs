@@ -57,7 +57,7 @@ namespace CysaTor
             if (result.ErrorMessage != null)
                 MessageBox.Show(result.ErrorMessage);
             else if (result.Value != null)
-                ResultTextBox.Text = result.Value.ToString();
+                ResultTextBox.Text = result.Value;
             evaluating = false;
             UpdateButtons();
         }

@@ -105,22 +105,22 @@ namespace CysaTor
             IComparer<Node> comparer)
         {
             int comparison;
-            int result = 0;
-            int l = nodes.Count - 1;
-            int m = result;
+            int low = 0;
+            int high = nodes.Count - 1;
+            int m = low;
             int comparisonIndex = 0;
             bool found = false;
 
-            while (result <= l)
+            while (low <= high)
             {
-                m = (result + l) >> 1;
+                m = (low + high) >> 1;
                 comparison = comparer.Compare(nodes.ElementAt(m), obj);
-                if (comparison > 0) l = m - 1;
+                if (comparison > 0) high = m - 1;
                 else
                 {
                     // On equality the search keeps moving right, so the last match, not the first,
                     // is recorded.
-                    result = m + 1;
+                    low = m + 1;
                     if (comparison == 0)
                     {
                         comparisonIndex = m;
@@ -129,7 +129,7 @@ namespace CysaTor
                 }
             }
 
-            index = found ? comparisonIndex : result;
+            index = found ? comparisonIndex : low;
 
             return found;
         }

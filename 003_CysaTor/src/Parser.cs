@@ -160,7 +160,7 @@ namespace CysaTor
 
         public IEnumerable<TextChange> GetFormattingEditsForDocument(string fileName, FormatCodeOptions options)
         {
-            return GetFormattingEditsImplementation(fileName, () => parser.getFormattingEditsForDocumentWitOptions(fileName, options));
+            return GetFormattingEditsImplementation(fileName, () => parser.getFormattingEditsForDocumentWithOptions(fileName, options));
         }
 
         public FormatCodeOptions GetDefaultFormatCodeOptions()

@@ -109,37 +109,37 @@ namespace CysaTor
         {
             var prefix = string.Empty;
             var separator = string.Empty;
-            var prefixParts = GetPrefixParts();
-            if (prefixParts != null)
+            var parts = GetPrefixParts();
+            if (parts != null)
             {
-                foreach (var prefixPart in prefixParts)
-                    prefix = string.IsNullOrEmpty(prefix) ? prefixPart.Text : string.Format("{0}: {1}", prefix, prefixPart.Text);
+                foreach (var part in parts)
+                    prefix = string.IsNullOrEmpty(prefix) ? part.Text : string.Format("{0}: {1}", prefix, part.Text);
             }
 
-            prefixParts = GetParamParts();
-            string suffix = string.Empty;
-            if (prefixParts != null)
+            parts = GetParamParts();
+            string parameters = string.Empty;
+            if (parts != null)
             {
-                foreach (var prefixPart in prefixParts)
+                foreach (var part in parts)
                 {
                     // The separator is chosen by the part being appended: ": " before a type
                     // keyword, ", " before a parameter name. That gives "a", then "a: number",
                     // then "a: number, b".
-                    separator = prefixPart.Kind.Value == "keyword" ? ": " : ", ";
-                    suffix = string.IsNullOrEmpty(suffix) ? prefixPart.Text : string.Format("{0}{1}{2}", suffix, separator, prefixPart.Text);
+                    separator = part.Kind.Value == "keyword" ? ": " : ", ";
+                    parameters = string.IsNullOrEmpty(parameters) ? part.Text : string.Format("{0}{1}{2}", parameters, separator, part.Text);
                 }
             }
 
             // Parentheses are added when at least one argument part was collected, or for a
             // function, so variables get no "()".
-            if(!string.IsNullOrEmpty(suffix) || Kind.Value == "function")
-                prefix = string.Format("{0}({1})", prefix, suffix);
+            if(!string.IsNullOrEmpty(parameters) || Kind.Value == "function")
+                prefix = string.Format("{0}({1})", prefix, parameters);
 
-            prefixParts = GetSuffixParts();
-            if (prefixParts != null)
+            parts = GetSuffixParts();
+            if (parts != null)
             {
-                foreach (var prefixPart in prefixParts)
-                    prefix = string.IsNullOrEmpty(prefix) ? prefixPart.Text : string.Format("{0}: {1}", prefix, prefixPart.Text);
+                foreach (var part in parts)
+                    prefix = string.IsNullOrEmpty(prefix) ? part.Text : string.Format("{0}: {1}", prefix, part.Text);
             }
 
             return prefix;

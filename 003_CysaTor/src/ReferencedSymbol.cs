@@ -65,14 +65,14 @@ namespace CysaTor
         {
             IsWriteAccess = isWriteAccess;
             IsDefinition = isDefinition;
-            this.isInString = isInString;
+            IsInString = isInString;
         }
 
         public bool IsWriteAccess { get; }
 
         public bool IsDefinition { get; }
 
-        public bool? isInString { get; }
+        public bool? IsInString { get; }
     }
 
     /// <summary>

@@ -8,12 +8,11 @@ namespace CysaTor
 	{
 		static IEnumerable<SignatureHelpParameter> GetParameters(dynamic parameters)
 		{
-			// Each parameter is cast to dynamic so its script properties are read by name.
-			return ParserProxyHelpers.JsArrayToEnumerable(parameters, (System.Func<object, SignatureHelpParameter>)(x => new SignatureHelpParameter(
-				((dynamic)x).name,
-				ParserProxyHelpers.GetSymbolDisplayParts(((dynamic)x).documentation),
-				ParserProxyHelpers.GetSymbolDisplayParts(((dynamic)x).displayParts),
-				((dynamic)x).isOptional)));
+			return ParserProxyHelpers.JsArrayToEnumerable(parameters, new System.Func<dynamic, SignatureHelpParameter>(x => new SignatureHelpParameter(
+				x.name,
+				ParserProxyHelpers.GetSymbolDisplayParts(x.documentation),
+				ParserProxyHelpers.GetSymbolDisplayParts(x.displayParts),
+				x.isOptional)));
 		}
 
 		public static SignatureHelpItems GetSignatureHelpItems(
@@ -37,14 +36,14 @@ namespace CysaTor
 			return new SignatureHelpItems(
 				ParserProxyHelpers.JsArrayToEnumerable(
 					item.items,
-					(System.Func<object, SignatureHelpItem>)(x => new SignatureHelpItem(
-						ParserProxyHelpers.GetSymbolDisplayParts(((dynamic)x).prefixDisplayParts),
-						ParserProxyHelpers.GetSymbolDisplayParts(((dynamic)x).suffixDisplayParts),
-						ParserProxyHelpers.GetSymbolDisplayParts(((dynamic)x).separatorDisplayParts),
-						ParserProxyHelpers.GetSymbolDisplayParts(((dynamic)x).documentation),
-						GetParameters(((dynamic)x).parameters),
-						ParserProxyHelpers.GetJsDocTags(((dynamic)x).tags),
-						((dynamic)x).isVariadic))),
+					new System.Func<dynamic, SignatureHelpItem>(x => new SignatureHelpItem(
+						ParserProxyHelpers.GetSymbolDisplayParts(x.prefixDisplayParts),
+						ParserProxyHelpers.GetSymbolDisplayParts(x.suffixDisplayParts),
+						ParserProxyHelpers.GetSymbolDisplayParts(x.separatorDisplayParts),
+						ParserProxyHelpers.GetSymbolDisplayParts(x.documentation),
+						GetParameters(x.parameters),
+						ParserProxyHelpers.GetJsDocTags(x.tags),
+						x.isVariadic))),
 				ParserProxyHelpers.GetTextSpan(sourceFile, item.applicableSpan),
 				(int)item.selectedItemIndex,
 				(int)item.argumentIndex,
